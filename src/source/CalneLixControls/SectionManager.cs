@@ -1,0 +1,139 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Xml;
+using System.Configuration;
+using System.IO;
+
+namespace CalneLix.Internals
+{
+	public class SectionManager : IEnumerable
+	{
+		//singleton object
+		private static SectionManager i_instance;
+		private SortedDictionary<int, SectionDefinition> i_data = new SortedDictionary<int, SectionDefinition>();
+
+		static SectionManager()
+		{
+			i_instance = null;
+			if (i_instance == null)
+			{
+				i_instance = new SectionManager();
+			}
+		}
+
+		//Singleton instance accessor
+		public static SectionManager Instance
+		{
+			get {return i_instance;}
+		}
+
+
+		internal SectionManager()
+		{
+			LoadSectionMap();
+		}
+
+		//public methods
+		public int GetUnassignSectionId()
+		{
+			int Id = 1;
+
+			//
+			// Iterate through section IDs until we find one that's unassigned
+			//
+			foreach (int key in i_data.Keys)
+				if (Id == key)
+					Id++;
+				else
+					break;
+
+			return Id;
+		}
+
+		public void UpdateContent()
+		{
+			XmlDocument xmlDoc = new XmlDocument();
+			xmlDoc.XmlResolver = null;
+			xmlDoc.Load(ConfigurationManager.AppSettings["CMS_SiteFilePath"] + "Content\\content.xml");
+
+			string fileName = ConfigurationManager.AppSettings["CMS_SiteFilePath"] + "Content\\content.xml";
+
+			File.Move(fileName, ConfigurationManager.AppSettings["CMS_SiteFilePath"] + "Content\\content_" + DateTime.Now.ToFileTime() + ".xml");
+
+			XmlNode sectionsNode = xmlDoc.SelectSingleNode("content/sections");
+
+			if (sectionsNode != null)
+			{
+				sectionsNode.RemoveAll();
+
+				foreach (SectionDefinition curSec in i_data.Values)
+					sectionsNode.AppendChild(CreateXmlNodeFormSection(curSec, xmlDoc));
+			}
+
+			xmlDoc.Save(ConfigurationManager.AppSettings["CMS_SiteFilePath"] + "Content\\content.xml");
+
+		}
+
+		public void Add(int key, SectionDefinition value)
+		{
+			i_data.Add(key, value);
+		}
+
+		public void Remove(int key)
+		{
+			if (i_data.ContainsKey(key))
+				i_data.Remove(key);
+		}
+
+		public int Count
+		{
+			get {return i_data.Count;}
+		}
+
+		public SectionDefinition this[int key]
+		{
+			get {return i_data[key];}
+		}
+
+		public IEnumerator GetEnumerator()
+		{
+			return i_data.Values.GetEnumerator();
+		}
+
+
+		private void LoadSectionMap()
+		{
+			XmlDocument xmlDoc = new XmlDocument();
+			xmlDoc.XmlResolver = null;
+			xmlDoc.Load(ConfigurationManager.AppSettings["CMS_SiteFilePath"] + "Content\\content.xml");
+
+			XmlNodeList nodes = xmlDoc.SelectNodes("content/sections/section");
+
+			foreach (XmlNode sec_Node in nodes)
+			{
+				SectionDefinition defi = new SectionDefinition(sec_Node);
+				Add(defi.ID, defi);
+			}
+		}
+
+		private XmlElement CreateXmlNodeFormSection(SectionDefinition section, XmlDocument doc)
+		{
+			XmlElement newNode = doc.CreateElement("section");
+
+			XmlAttribute newAtt = doc.CreateAttribute("id");
+			newAtt.InnerText = section.ID.ToString();
+
+			newNode.Attributes.Append(newAtt);
+
+			newAtt = doc.CreateAttribute("title");
+			newAtt.InnerText = section.Title.ToString();
+
+			newNode.Attributes.Append(newAtt);
+
+			newNode.AppendChild(doc.CreateCDataSection(section.Contents));
+
+			return newNode;
+		}
+	}
+}
