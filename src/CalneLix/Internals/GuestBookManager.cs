@@ -52,7 +52,7 @@ namespace CalneLix.Internals
         {
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null;
-            doc.Load(ConfigurationManager.AppSettings["CMS_SiteFilePath"] + "Content\\content.xml");
+            doc.Load(ConfigurationManager.AppSettings["CMS_SiteFilePath"] + "Content/content.xml");
             XmlNode node = doc.SelectSingleNode("content/guestbook/entries");
             if (node != null)
             {
@@ -62,7 +62,7 @@ namespace CalneLix.Internals
                     node.AppendChild(CreateXmlNodeFromEntry(entry, doc));
                 }
             }
-            doc.Save(ConfigurationManager.AppSettings["CMS_SiteFilePath"] + "Content\\content.xml");
+            doc.Save(ConfigurationManager.AppSettings["CMS_SiteFilePath"] + "Content/content.xml");
         }
 
         /// <summary>
@@ -143,7 +143,7 @@ namespace CalneLix.Internals
         {
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null;
-            doc.Load(ConfigurationManager.AppSettings["CMS_SiteFilePath"] + "Content\\content.xml");
+            doc.Load(ConfigurationManager.AppSettings["CMS_SiteFilePath"] + "Content/content.xml");
             XmlNodeList nodes = doc.SelectNodes("content/guestbook/entries/entry");
             foreach (XmlNode node in nodes)
             {

@@ -52,7 +52,7 @@ namespace CalneLix.Internals
         {
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null;
-            doc.Load(ConfigurationManager.AppSettings["CMS_SiteFilePath"] + "Content\\content.xml");
+            doc.Load(ConfigurationManager.AppSettings["CMS_SiteFilePath"] + "Content/content.xml");
             XmlNode node = doc.SelectSingleNode("content/lists");
             if (node != null)
             {
@@ -62,7 +62,7 @@ namespace CalneLix.Internals
                     node.AppendChild(list.CreateXmlNodeFromList(doc));
                 }
             }
-            doc.Save(ConfigurationManager.AppSettings["CMS_SiteFilePath"] + "Content\\content.xml");
+            doc.Save(ConfigurationManager.AppSettings["CMS_SiteFilePath"] + "Content/content.xml");
         }
 
         /// <summary>
@@ -118,7 +118,7 @@ namespace CalneLix.Internals
         {
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null;
-            doc.Load(ConfigurationManager.AppSettings["CMS_SiteFilePath"] + "Content\\content.xml");
+            doc.Load(ConfigurationManager.AppSettings["CMS_SiteFilePath"] + "Content/content.xml");
             XmlNodeList nodes = doc.SelectNodes("content/lists/list");
             foreach (XmlNode node in nodes)
             {

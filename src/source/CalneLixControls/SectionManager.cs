@@ -55,11 +55,11 @@ namespace CalneLix.Internals
 		{
 			XmlDocument xmlDoc = new XmlDocument();
 			xmlDoc.XmlResolver = null;
-			xmlDoc.Load(ConfigurationManager.AppSettings["CMS_SiteFilePath"] + "Content\\content.xml");
+			xmlDoc.Load(ConfigurationManager.AppSettings["CMS_SiteFilePath"] + "Content/content.xml");
 
-			string fileName = ConfigurationManager.AppSettings["CMS_SiteFilePath"] + "Content\\content.xml";
+			string fileName = ConfigurationManager.AppSettings["CMS_SiteFilePath"] + "Content/content.xml";
 
-			File.Move(fileName, ConfigurationManager.AppSettings["CMS_SiteFilePath"] + "Content\\content_" + DateTime.Now.ToFileTime() + ".xml");
+			File.Move(fileName, ConfigurationManager.AppSettings["CMS_SiteFilePath"] + "Content/content_" + DateTime.Now.ToFileTime() + ".xml");
 
 			XmlNode sectionsNode = xmlDoc.SelectSingleNode("content/sections");
 
@@ -71,7 +71,7 @@ namespace CalneLix.Internals
 					sectionsNode.AppendChild(CreateXmlNodeFormSection(curSec, xmlDoc));
 			}
 
-			xmlDoc.Save(ConfigurationManager.AppSettings["CMS_SiteFilePath"] + "Content\\content.xml");
+			xmlDoc.Save(ConfigurationManager.AppSettings["CMS_SiteFilePath"] + "Content/content.xml");
 
 		}
 
@@ -106,7 +106,7 @@ namespace CalneLix.Internals
 		{
 			XmlDocument xmlDoc = new XmlDocument();
 			xmlDoc.XmlResolver = null;
-			xmlDoc.Load(ConfigurationManager.AppSettings["CMS_SiteFilePath"] + "Content\\content.xml");
+			xmlDoc.Load(ConfigurationManager.AppSettings["CMS_SiteFilePath"] + "Content/content.xml");
 
 			XmlNodeList nodes = xmlDoc.SelectNodes("content/sections/section");
 

@@ -97,9 +97,9 @@ namespace CalneLix.Internals
         public void UpdateContent()
         {
             XmlDocument doc = new XmlDocument();
-            doc.Load(ConfigurationManager.AppSettings["CMS_SiteFilePath"] + @"Content\content.xml");
-            File.Move(ConfigurationManager.AppSettings["CMS_SiteFilePath"] + @"Content\content.xml",
-                ConfigurationManager.AppSettings["CMS_SiteFilePath"] + @"Content\content_" + DateTime.Now.ToFileTime() + ".xml");
+            doc.Load(ConfigurationManager.AppSettings["CMS_SiteFilePath"] + @"Content/content.xml");
+            File.Move(ConfigurationManager.AppSettings["CMS_SiteFilePath"] + @"Content/content.xml",
+                ConfigurationManager.AppSettings["CMS_SiteFilePath"] + @"Content/content_" + DateTime.Now.ToFileTime() + ".xml");
             XmlNode pages = doc.SelectSingleNode("content/pages");
             if (pages != null)
             {
@@ -109,7 +109,7 @@ namespace CalneLix.Internals
                     pages.AppendChild(CreateXmlNodeFormPage(page, doc));
                 }
             }
-            doc.Save(ConfigurationManager.AppSettings["CMS_SiteFilePath"] + @"Content\content.xml");
+            doc.Save(ConfigurationManager.AppSettings["CMS_SiteFilePath"] + @"Content/content.xml");
         }
 
         /// <summary>
@@ -173,7 +173,7 @@ namespace CalneLix.Internals
         private void LoadPageMap()
         {
             XmlDocument doc = new XmlDocument();
-            doc.Load(ConfigurationManager.AppSettings["CMS_SiteFilePath"] + @"Content\content.xml");
+            doc.Load(ConfigurationManager.AppSettings["CMS_SiteFilePath"] + @"Content/content.xml");
             XmlNodeList pages = doc.SelectNodes("content/pages/page");
             foreach (XmlNode page in pages)
             {
