@@ -142,7 +142,12 @@ namespace CalneLix.Internals
                 if (i_menuList != value)
                 {
                     if (i_menuList == 0 && value == 1)
-                        PageManager.Instance.AddPageToRootPageList(this);
+                    {
+                        if (i_parentId == 0)
+                            PageManager.Instance.AddPageToRootPageList(this);
+                        else
+                            PageManager.Instance[i_parentId].AddChild(this);
+                    }
                     else if (i_menuList == 1 && value == 0)
                     {
                         if (i_parentId == 0 )

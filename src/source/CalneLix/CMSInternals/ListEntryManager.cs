@@ -118,6 +118,9 @@ namespace CalneLix.Internals
             attribute = doc.CreateAttribute("title");
             attribute.InnerText = Title;
             list.Attributes.Append(attribute);
+            attribute = doc.CreateAttribute("description");
+            attribute.InnerText = Description;
+            list.Attributes.Append(attribute);
             foreach (ListEntry entry in i_data.Values)
             {
                 items.AppendChild(CreateXmlNodeFromEntry(entry, doc));
