@@ -150,6 +150,8 @@ namespace CalneLix
             i_saveButton.CssClass = "guest-save-button";
             i_saveButton.CommandName = "save";
             i_saveButton.Click += new EventHandler(saveButton_Click);
+            if (CMSGlobalSettings.FriendlyURL && this.Page is CMSBasePage && ((CMSBasePage)this.Page).PageId != -1)
+                i_saveButton.PostBackUrl = PageManager.Instance[((CMSBasePage)this.Page).PageId].FriendlyFileName;
 
             // Place into hierarchy
             i_controlListArea.Controls.Add(valSummary);

@@ -33,7 +33,7 @@ namespace CalneLix
                         }
                     }
                 }
-                else
+                else if (!Request.Path.EndsWith("/CMS_RSS.aspx", StringComparison.OrdinalIgnoreCase))
                 {
                     Int32 id;
                     if (Int32.TryParse(Request.QueryString["id"], out id))
