@@ -52,9 +52,7 @@ namespace CalneLix.Tests
 
         private static string Search(Browser browser, string path, string text, string postTo = null)
         {
-            HttpResponseMessage response = browser.Submit(path, new Dictionary<string, string> { { "search_text", text }, { "search_button", "Search" } }, postTo);
-            Assert.Equal(HttpStatusCode.Found, response.StatusCode);
-            Assert.Equal("/CMS_SearchResults.aspx", response.Headers.Location.OriginalString);
+            Assert.Equal("/CMS_SearchResults.aspx", Browser.Location(browser.Submit(path, new Dictionary<string, string> { { "search_text", text }, { "search_button", "Search" } }, postTo)));
             return browser.Text("/CMS_SearchResults.aspx");
         }
 
@@ -126,8 +124,7 @@ namespace CalneLix.Tests
             Browser browser = new Browser(i_sites.Plain);
             Assert.Equal(":False", browser.Text("/WhoAmI.aspx"));
             HttpResponseMessage response = SignIn(browser, "admin", password);
-            Assert.Equal(HttpStatusCode.Found, response.StatusCode);
-            Assert.Equal("/Default.aspx", response.Headers.Location.OriginalString);
+            Assert.Equal("/Default.aspx", Browser.Location(response));
             Assert.Contains(response.Headers.GetValues("Set-Cookie"), cookie => cookie.Contains("AUTH="));
             Assert.Equal("admin:True", browser.Text("/WhoAmI.aspx"));
 

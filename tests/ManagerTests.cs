@@ -103,10 +103,11 @@ namespace CalneLix.Tests
             sections.UpdateContent();
             Assert.Equal(backups + 1, i_site.Backups());
 
-            XmlNode node = i_site.Saved().SelectSingleNode("content/sections/section[@id='3']");
+            XmlDocument saved = i_site.Saved();
+            XmlNode node = saved.SelectSingleNode("content/sections/section[@id='3']");
             Assert.Equal("Aside", node.Attributes["title"].Value);
             Assert.Equal("<p>Aside text</p>", node.InnerText);
-            Assert.NotNull(i_site.Saved().SelectSingleNode("content/sections/section[@id='1']"));
+            Assert.NotNull(saved.SelectSingleNode("content/sections/section[@id='1']"));
         }
 
         [Fact]

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -34,9 +33,7 @@ namespace CalneLix.Tests
         public void PagesAreServedUnderTheirTemplate()
         {
             Browser browser = new Browser(i_sites.Plain);
-            var response = browser.Get("/Default.aspx");
-            Assert.Equal(HttpStatusCode.Found, response.StatusCode);
-            Assert.EndsWith("Default.aspx?id=1", response.Headers.Location.OriginalString);
+            Assert.EndsWith("Default.aspx?id=1", Browser.Location(browser.Get("/Default.aspx")));
 
             string home = browser.Text("/Default.aspx?id=1");
             Assert.Matches(@"<title>\s*Welcome to CalneLix\s*</title>", home);
@@ -48,9 +45,7 @@ namespace CalneLix.Tests
             Assert.Contains("<meta name=\"description\" content=\"\"", team);
             Assert.Contains("<h1>Our Team</h1>", Part(team, "content"));
 
-            response = browser.Get("/GuestBook.aspx?id=3");
-            Assert.Equal(HttpStatusCode.Found, response.StatusCode);
-            Assert.Equal(i_sites.Plain.Url + "/Default.aspx?id=3", response.Headers.Location.OriginalString);
+            Assert.Equal(i_sites.Plain.Url + "/Default.aspx?id=3", Browser.Location(browser.Get("/GuestBook.aspx?id=3")));
         }
 
         [Fact]
@@ -115,10 +110,8 @@ namespace CalneLix.Tests
         public void FriendlyNamesServeAndLinkThePages()
         {
             Browser browser = new Browser(i_sites.Friendly);
-            var response = browser.Get("/Default.aspx?id=3");
-            Assert.Equal(HttpStatusCode.Found, response.StatusCode);
-            Assert.EndsWith("/about-us/our-team.aspx", response.Headers.Location.OriginalString);
-            Assert.EndsWith("/home.aspx", browser.Get("/Default.aspx").Headers.Location.OriginalString);
+            Assert.EndsWith("/about-us/our-team.aspx", Browser.Location(browser.Get("/Default.aspx?id=3")));
+            Assert.EndsWith("/home.aspx", Browser.Location(browser.Get("/Default.aspx")));
 
             string team = browser.Text("/about-us/our-team.aspx");
             Assert.Matches(@"<title>\s*Our Team\s*</title>", team);

@@ -129,6 +129,15 @@ namespace CalneLix.Tests
             return i_client.GetAsync(i_url + path).Result;
         }
 
+        /// <summary>
+        /// Where a response redirects to; fails when it is no redirect
+        /// </summary>
+        public static string Location(HttpResponseMessage response)
+        {
+            Assert.Equal(HttpStatusCode.Found, response.StatusCode);
+            return response.Headers.Location.OriginalString;
+        }
+
         public string Text(string path)
         {
             HttpResponseMessage response = Get(path);
