@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -94,6 +95,7 @@ namespace CalneLix.Tests
                 "<cms:ItemListControl ID=\"past\" runat=\"server\" ListId=\"1\" ItemsFilter=\"DisplayPastItemsOnly\" Layout=\"TitleOnly\" />" +
                 "<cms:ItemListControl ID=\"future\" runat=\"server\" ListId=\"1\" ItemsFilter=\"DisplayFutureItemsOnly\" Layout=\"TitleOnly\" />" +
                 "<cms:ItemListControl ID=\"first\" runat=\"server\" ListId=\"1\" NumberItemsDisplayed=\"1\" Layout=\"DescriptionOnly\" />" +
+                "<cms:ItemListControl ID=\"three\" runat=\"server\" ListId=\"3\" Layout=\"TitleOnly\" />" +
                 "<cms:ItemListControl ID=\"empty\" runat=\"server\" ListId=\"2\" NoItemsMessage=\"Nothing yet.\" />");
             string lists = browser.Text("/Lists.aspx");
             Assert.Matches("Summer meeting</span><span class=\"list-description\">Our meeting next summer.</span>.*Site launched", Part(lists, "newest"));
@@ -103,6 +105,7 @@ namespace CalneLix.Tests
             Assert.DoesNotContain("Site launched", Part(lists, "future"));
             Assert.Equal(1, Regex.Matches(Part(lists, "first"), "<li").Count);
             Assert.DoesNotContain("list-title", Part(lists, "first"));
+            Assert.Equal(new[] { "start-element ", "inner-element", "end-element " }, Regex.Matches(Part(lists, "three"), "<li class=\"([^\"]*)\"").Cast<Match>().Select(m => m.Groups[1].Value));
             Assert.Contains("<li class=\"no-items-message-element\">Nothing yet.</li>", Part(lists, "empty"));
         }
 

@@ -172,7 +172,8 @@ namespace CalneLix.Tests
 
         public Sites()
         {
-            Plain.Replace("Content/content.xml", "</lists>", "<list id=\"2\" title=\"Empty\"><items /></list></lists>");
+            Plain.Replace("Content/content.xml", "</lists>", "<list id=\"2\" title=\"Empty\"><items /></list><list id=\"3\" title=\"Three\"><items>" +
+                "<item id=\"1\" title=\"One\" date=\"2020-01-01\" link=\"\" /><item id=\"2\" title=\"Two\" date=\"2020-01-02\" link=\"\" /><item id=\"3\" title=\"Three\" date=\"2020-01-03\" link=\"\" /></items></list></lists>");
             Plain.Start();
             Friendly.Start();
         }

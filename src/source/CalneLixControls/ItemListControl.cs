@@ -107,7 +107,7 @@ namespace CalneLix
 							writer.Write("start-element ");
 						if (itemsCounter == curList.Count - 1)
 							writer.Write("end-element ");
-						if (itemsCounter != 0 || itemsCounter != curList.Count - 1)
+						if (itemsCounter != 0 && itemsCounter != curList.Count - 1)
 							writer.Write("inner-element");
 						writer.Write("\">");
 
