@@ -17,7 +17,7 @@
        if (searchString != string.Empty && (page.Title.IndexOf(searchString, StringComparison.OrdinalIgnoreCase) >= 0 || page.Contents.IndexOf(searchString, StringComparison.OrdinalIgnoreCase) >= 0))
        {
            found++; %>
-        <li><a href="<%= CMSGlobalSettings.FriendlyURL ? page.FriendlyFileName : ResolveUrl("~/" + page.Template + ".aspx?id=" + page.ID) %>"><%= page.Title %></a></li>
+        <li><a href="<%= CMSGlobalSettings.FriendlyURL ? page.FriendlyFileName : ResolveUrl("~/" + page.Template + ".aspx?id=" + page.ID) %>"><%= Server.HtmlEncode(page.Title) %></a></li>
 <%     }
    } %>
     </ul>

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -46,6 +48,7 @@ namespace CalneLix.Tests
             Assert.Equal("News", feed.SelectSingleNode("rss/channel/title").InnerText);
             Assert.Equal("News of the CalneLix sample site", feed.SelectSingleNode("rss/channel/description").InnerText);
             Assert.Equal(new[] { "Site launched", "Summer meeting" }, feed.SelectNodes("rss/channel/item/title").Cast<XmlNode>().Select(n => n.InnerText));
+            Assert.Equal(new DateTime(2020, 1, 15).ToUniversalTime(), DateTime.ParseExact(feed.SelectSingleNode("rss/channel/item/pubDate").InnerText, "r", CultureInfo.InvariantCulture));
 
             Assert.Equal("News", Feed(new Browser(i_sites.Friendly)).SelectSingleNode("rss/channel/title").InnerText);
         }
@@ -64,6 +67,7 @@ namespace CalneLix.Tests
             Assert.Equal(new[] { "/Default.aspx?id=2", "/Default.aspx?id=3" }, Regex.Matches(results, "<li><a href=\"([^\"]+)\">").Cast<Match>().Select(m => m.Groups[1].Value));
             Assert.DoesNotContain("no-search-results", results);
             Assert.Contains("No page matches \"nowhere\".", Search(browser, "/Default.aspx?id=1", "nowhere"));
+            Assert.Contains(">Q&amp;A &lt;b&gt;</a>", Search(browser, "/Default.aspx?id=1", "Q&A"));
 
             browser = new Browser(i_sites.Friendly);
             Assert.Contains("<li><a href=\"/about-us/our-team.aspx\">Our Team</a></li>", Search(browser, "/about-us/our-team.aspx", "team", "/about-us/our-team.aspx"));

@@ -57,6 +57,7 @@ namespace CalneLix.Tests
             history.Contents = "<p>Since 2001.</p>";
             pages.Add(history.ID, history);
             history.ParentID = 2;
+            Assert.DoesNotContain(pages[2].Children, p => p == history);
             history.MenuList = 1;
             Assert.DoesNotContain(pages.RootPages, p => p == history);
             Assert.Equal(new[] { "Our Team", "Our History" }, pages[2].Children.Select(p => p.Title));
@@ -75,6 +76,11 @@ namespace CalneLix.Tests
             Assert.Equal("<p>Since 2001.</p>", node.InnerText);
             Assert.Null(saved.SelectSingleNode("content/pages/page[@id='4']"));
             Assert.NotNull(saved.SelectSingleNode("content/lists/list[@id='1']/items/item"));
+
+            history.Contents = "a]]>b";
+            Assert.Throws<ArgumentException>(() => pages.UpdateContent());
+            history.Contents = "<p>Since 2001.</p>";
+            Assert.NotNull(i_site.Saved().SelectSingleNode("content/pages/page[@id='6']"));
         }
 
         [Fact]
@@ -86,6 +92,21 @@ namespace CalneLix.Tests
             team.MenuList = 1;
             Assert.Contains(PageManager.Instance[2].Children, p => p == team);
             Assert.DoesNotContain(PageManager.Instance.RootPages, p => p == team);
+
+            PageDefinition parent = new PageDefinition();
+            parent.ID = 20;
+            PageManager.Instance.Add(parent.ID, parent);
+            PageDefinition orphan = new PageDefinition();
+            orphan.ID = 21;
+            PageManager.Instance.Add(orphan.ID, orphan);
+            orphan.ParentID = 20;
+            PageManager.Instance.Remove(20);
+            orphan.MenuList = 1;
+            Assert.Contains(PageManager.Instance.RootPages, p => p == orphan);
+            orphan.MenuList = 0;
+            orphan.ParentID = 0;
+            Assert.Equal(new[] { orphan }, PageManager.Instance.GetPagePath(21));
+            PageManager.Instance.Remove(21);
         }
 
         [Fact]
@@ -108,6 +129,11 @@ namespace CalneLix.Tests
             Assert.Equal("Aside", node.Attributes["title"].Value);
             Assert.Equal("<p>Aside text</p>", node.InnerText);
             Assert.NotNull(saved.SelectSingleNode("content/sections/section[@id='1']"));
+
+            aside.Contents = "a]]>b";
+            Assert.Throws<ArgumentException>(() => sections.UpdateContent());
+            aside.Contents = "<p>Aside text</p>";
+            Assert.NotNull(i_site.Saved().SelectSingleNode("content/sections/section[@id='3']"));
         }
 
         [Fact]
@@ -134,6 +160,11 @@ namespace CalneLix.Tests
             Assert.Equal("Fair", item.Attributes["title"].Value);
             Assert.Equal(new DateTime(2030, 5, 1), DateTime.Parse(item.Attributes["date"].Value));
             Assert.Equal("The spring fair.", item.InnerText);
+
+            fair.Contents = "a]]>b";
+            Assert.Throws<ArgumentException>(() => lists.UpdateContent());
+            fair.Contents = "The spring fair.";
+            Assert.NotNull(i_site.Saved().SelectSingleNode("content/lists/list[@id='2']"));
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -47,6 +48,7 @@ namespace CalneLix.Tests
             Assert.Contains("<h1>Our Team</h1>", Part(team, "content"));
 
             Assert.Equal(i_sites.Plain.Url + "/Default.aspx?id=3", Browser.Location(browser.Get("/GuestBook.aspx?id=3")));
+            Assert.Equal(HttpStatusCode.NotFound, browser.Get("/Default.aspx?id=99").StatusCode);
         }
 
         [Fact]
@@ -70,6 +72,17 @@ namespace CalneLix.Tests
                 Assert.DoesNotContain("Hidden Page", Part(team, menu));
             Assert.Contains("<a class=\"level1\" href=\"Default.aspx?id=4\">Hidden Page</a>", Part(team, "exMenu"));
             Assert.Contains("<a class=\"level2\" href=\"Default.aspx?id=3\">Our Team</a>", Part(team, "exMenu"));
+
+            string answers = browser.Text("/Default.aspx?id=7");
+            Assert.Matches(@"<title>\s*&lt;Answers&gt;\s*</title>", answers);
+            foreach (string menu in new string[] { "subMenu", "treeMenu", "breadcrumb" })
+                Assert.Contains("title=\"Say &quot;hi&quot;\" >Q&amp;A &lt;b&gt;</a>", Part(answers, menu));
+            foreach (string menu in new string[] { "siteMap", "exMenu" })
+                Assert.Contains(">Q&amp;A &lt;b&gt;</a>", Part(answers, menu));
+            Assert.Contains(">Q&amp;A &lt;b&gt;</a>", Part(browser.Text("/Default.aspx?id=1"), "children"));
+            string question = browser.Text("/Default.aspx?id=6");
+            Assert.Matches(@"<title>\s*Q&amp;A &lt;b&gt;\s*</title>", question);
+            Assert.Contains("<span>Q&amp;A &lt;b&gt;</span>", Part(question, "breadcrumb"));
         }
 
         [Fact]
@@ -96,7 +109,8 @@ namespace CalneLix.Tests
                 "<cms:ItemListControl ID=\"future\" runat=\"server\" ListId=\"1\" ItemsFilter=\"DisplayFutureItemsOnly\" Layout=\"TitleOnly\" />" +
                 "<cms:ItemListControl ID=\"first\" runat=\"server\" ListId=\"1\" NumberItemsDisplayed=\"1\" Layout=\"DescriptionOnly\" />" +
                 "<cms:ItemListControl ID=\"three\" runat=\"server\" ListId=\"3\" Layout=\"TitleOnly\" />" +
-                "<cms:ItemListControl ID=\"empty\" runat=\"server\" ListId=\"2\" NoItemsMessage=\"Nothing yet.\" />");
+                "<cms:ItemListControl ID=\"empty\" runat=\"server\" ListId=\"2\" NoItemsMessage=\"Nothing yet.\" />" +
+                "<cms:ItemListControl ID=\"missing\" runat=\"server\" ListId=\"99\" />");
             string lists = browser.Text("/Lists.aspx");
             Assert.Matches("Summer meeting</span><span class=\"list-description\">Our meeting next summer.</span>.*Site launched", Part(lists, "newest"));
             Assert.Contains("Site launched", Part(lists, "past"));
@@ -107,6 +121,7 @@ namespace CalneLix.Tests
             Assert.DoesNotContain("list-title", Part(lists, "first"));
             Assert.Equal(new[] { "start-element ", "inner-element", "end-element " }, Regex.Matches(Part(lists, "three"), "<li class=\"([^\"]*)\"").Cast<Match>().Select(m => m.Groups[1].Value));
             Assert.Contains("<li class=\"no-items-message-element\">Nothing yet.</li>", Part(lists, "empty"));
+            Assert.DoesNotContain("<li", Part(lists, "missing"));
         }
 
         [Fact]
@@ -125,6 +140,8 @@ namespace CalneLix.Tests
             Assert.Contains("<a class=\"level1\" href=\"/hidden-page.aspx\">Hidden Page</a>", Part(team, "exMenu"));
             Assert.Contains("<a href=\"/about-us/our-team.aspx\">Our Team</a>", Part(team, "siteMap"));
             Assert.Contains("<h1>Guest Book</h1>", browser.Text("/guest-book.aspx"));
+            Assert.Contains("<span>Orphan</span>", Part(browser.Text("/orphan.aspx"), "breadcrumb"));
+            Assert.Equal(HttpStatusCode.NotFound, browser.Get("/Default.aspx?id=99").StatusCode);
         }
     }
 }

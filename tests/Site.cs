@@ -174,6 +174,9 @@ namespace CalneLix.Tests
         {
             Plain.Replace("Content/content.xml", "</lists>", "<list id=\"2\" title=\"Empty\"><items /></list><list id=\"3\" title=\"Three\"><items>" +
                 "<item id=\"1\" title=\"One\" date=\"2020-01-01\" link=\"\" /><item id=\"2\" title=\"Two\" date=\"2020-01-02\" link=\"\" /><item id=\"3\" title=\"Three\" date=\"2020-01-03\" link=\"\" /></items></list></lists>");
+            Plain.Replace("Content/content.xml", "</pages>", "<page id=\"6\" parentid=\"1\" title=\"Q&amp;A &lt;b&gt;\" pageTitle=\"\" pageSummary=\"Say &quot;hi&quot;\" template=\"Default\" menuOrder=\"1\" menuList=\"1\" />" +
+                "<page id=\"7\" parentid=\"6\" title=\"Answers\" pageTitle=\"&lt;Answers&gt;\" pageSummary=\"\" template=\"Default\" menuOrder=\"1\" menuList=\"1\" /></pages>");
+            Friendly.Replace("Content/content.xml", "</pages>", "<page id=\"8\" parentid=\"9\" title=\"Orphan\" pageTitle=\"\" pageSummary=\"\" template=\"Default\" menuOrder=\"1\" menuList=\"0\" /></pages>");
             Plain.Start();
             Friendly.Start();
         }

@@ -32,7 +32,7 @@ namespace CalneLix
         {
             string urlPart = Request.Url.LocalPath;
             urlPart = urlPart.Substring(urlPart.LastIndexOf('/') + 1, urlPart.LastIndexOf('.') - (urlPart.LastIndexOf('/') + 1));
-            PageDefinition pageDefinition;
+            PageDefinition pageDefinition = null;
             string id;
             string newUrl;
             if (this.Page.Request.QueryString["pre"] != "1")
@@ -48,12 +48,17 @@ namespace CalneLix
                         
                     Response.Redirect(newUrl, true);
                 }
+                else if (PageManager.Instance.GetPagePath(int.Parse(id)).Length == 0)
+                {
+                    Response.StatusCode = 404;
+                    Response.End();
+                }
                 else
                     pageDefinition = PageManager.Instance[int.Parse(id)];
                 if (pageDefinition.PageTitle == string.Empty)
-                    this.Page.Title = pageDefinition.Title;
+                    this.Page.Title = HttpUtility.HtmlEncode(pageDefinition.Title);
                 else
-                    this.Page.Title = pageDefinition.PageTitle;
+                    this.Page.Title = HttpUtility.HtmlEncode(pageDefinition.PageTitle);
 
                 if (urlPart != pageDefinition.Template)
                 {

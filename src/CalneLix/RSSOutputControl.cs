@@ -60,7 +60,7 @@ namespace CalneLix
                         element.InnerText = le.Contents;
                         itemNode.AppendChild(element);
                         element = rss.CreateElement("pubDate");
-                        element.InnerText = le.Date.ToString("U");
+                        element.InnerText = le.Date.ToUniversalTime().ToString("r");
                         itemNode.AppendChild(element);
                         element = rss.CreateElement("link");
                         element.InnerText = server_root + le.Link;

@@ -84,10 +84,10 @@ namespace CalneLix
                 if (pg.PageSummary != String.Empty)
                 {
                     writer.Write("\" title=\"");
-                    writer.Write(pg.PageSummary);
+                    writer.Write(HttpUtility.HtmlAttributeEncode(pg.PageSummary));
                 }
                 writer.Write("\" >");
-                writer.Write(pg.Title);
+                writer.WriteEncodedText(pg.Title);
                 writer.Write("</a>");
                 if (pagePath != null && pagePath.Length > level && pg.ID == pagePath[level].ID)
                     BuildMenuLevel(writer, pg.Children, pagePath, level+1);

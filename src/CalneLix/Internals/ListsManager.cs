@@ -62,7 +62,8 @@ namespace CalneLix.Internals
                     node.AppendChild(list.CreateXmlNodeFromList(doc));
                 }
             }
-            doc.Save(ConfigurationManager.AppSettings["CMS_SiteFilePath"] + "Content/content.xml");
+            doc.Save(ConfigurationManager.AppSettings["CMS_SiteFilePath"] + "Content/content.xml.new");
+            System.IO.File.Replace(ConfigurationManager.AppSettings["CMS_SiteFilePath"] + "Content/content.xml.new", ConfigurationManager.AppSettings["CMS_SiteFilePath"] + "Content/content.xml", null);
         }
 
         /// <summary>
@@ -102,7 +103,7 @@ namespace CalneLix.Internals
         /// <returns></returns>
         public ListEntryManager this[int key]
         {
-            get { return i_data[key]; }
+            get { return i_data.ContainsKey(key) ? i_data[key] : null; }
         }
 
         /// <summary>

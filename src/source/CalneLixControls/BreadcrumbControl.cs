@@ -80,10 +80,10 @@ namespace CalneLix
 					if (currentPage.PageSummary != string.Empty)
 					{
 						writer.Write("\" title=\"");
-						writer.Write(currentPage.PageSummary);
+						writer.Write(HttpUtility.HtmlAttributeEncode(currentPage.PageSummary));
 					}
 					writer.Write("\" >");
-					writer.Write(currentPage.Title);
+					writer.WriteEncodedText(currentPage.Title);
 					writer.Write("</a>");
 					if (i_dividerImageUrl != string.Empty || i_dividerString != string.Empty)
 					{
@@ -100,7 +100,7 @@ namespace CalneLix
 					}
 				}
 				writer.Write("<span>");
-				writer.Write(pagePath[pagePath.Length - 1].Title);
+				writer.WriteEncodedText(pagePath[pagePath.Length - 1].Title);
 				writer.Write("</span>");
 			}
 		}

@@ -22,7 +22,7 @@ namespace CalneLix.ASP_Extended
 
 				foreach (PageDefinition page in PageManager.Instance)
 				{
-					MenuItem curMItem = new MenuItem(page.Title, page.ID.ToString());
+					MenuItem curMItem = new MenuItem(HttpUtility.HtmlEncode(page.Title), page.ID.ToString());
 					if (CMSGlobalSettings.FriendlyURL == true)
 						curMItem.NavigateUrl = page.FriendlyFileName;
 					else

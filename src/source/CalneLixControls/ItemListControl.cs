@@ -86,7 +86,7 @@ namespace CalneLix
 		{
 			int itemsCounter = 0;
 			ListEntryManager curList = ListsManager.Instance[i_listId];
-			ListEntry[] items = curList.GetListEntries();
+			ListEntry[] items = curList == null ? new ListEntry[0] : curList.GetListEntries();
 
 			if (i_sortOrder == ItemSortOrder.OlderToYounger)
 				Array.Sort(items, new OlderToYoungerItemComparer());

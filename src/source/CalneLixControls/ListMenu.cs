@@ -114,10 +114,10 @@ namespace CalneLix
 					if (currentChild.PageSummary != string.Empty)
 					{
 						writer.Write("\" title=\"");
-						writer.Write(currentChild.PageSummary);
+						writer.Write(HttpUtility.HtmlAttributeEncode(currentChild.PageSummary));
 					}
 					writer.Write("\" >");
-					writer.Write(currentChild.Title);
+					writer.WriteEncodedText(currentChild.Title);
 					writer.Write("</a></li>");
 				}
 				writer.Write("</ul>");

@@ -59,8 +59,6 @@ namespace CalneLix.Internals
 
 			string fileName = ConfigurationManager.AppSettings["CMS_SiteFilePath"] + "Content/content.xml";
 
-			File.Move(fileName, ConfigurationManager.AppSettings["CMS_SiteFilePath"] + "Content/content_" + DateTime.Now.ToFileTime() + ".xml");
-
 			XmlNode sectionsNode = xmlDoc.SelectSingleNode("content/sections");
 
 			if (sectionsNode != null)
@@ -71,7 +69,8 @@ namespace CalneLix.Internals
 					sectionsNode.AppendChild(CreateXmlNodeFormSection(curSec, xmlDoc));
 			}
 
-			xmlDoc.Save(ConfigurationManager.AppSettings["CMS_SiteFilePath"] + "Content/content.xml");
+			xmlDoc.Save(fileName + ".new");
+			File.Replace(fileName + ".new", fileName, ConfigurationManager.AppSettings["CMS_SiteFilePath"] + "Content/content_" + DateTime.Now.ToFileTime() + ".xml");
 
 		}
 

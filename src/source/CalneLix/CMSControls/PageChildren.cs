@@ -72,7 +72,7 @@ namespace CalneLix
                     else
                         writer.Write(Page.ResolveUrl("~/" + page.Template + ".aspx?id=" + page.ID.ToString()));
                     writer.Write("\" >");
-                    writer.Write(page.Title);
+                    writer.WriteEncodedText(page.Title);
                     writer.Write("</a></li>");
                 }
                 writer.Write("</ul>");

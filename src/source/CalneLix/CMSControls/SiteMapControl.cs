@@ -64,7 +64,7 @@ namespace CalneLix
             else
                 writer.Write(Page.ResolveUrl("~/" + page.Template + ".aspx?id=" + page.ID.ToString()));
             writer.Write("\">");
-            writer.Write(page.Title);
+            writer.WriteEncodedText(page.Title);
             writer.Write("</a><br />");
             foreach (PageDefinition childPage in page.Children)
                 RenderSiteMapLevel(writer, childPage);

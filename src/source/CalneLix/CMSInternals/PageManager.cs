@@ -69,7 +69,7 @@ namespace CalneLix.Internals
             if (i_data.ContainsKey(pageId))
             {
                 path.Add(i_data[pageId]);
-                while (path[0].ParentID != 0)
+                while (path[0].ParentID != 0 && i_data.ContainsKey(path[0].ParentID))
                     path.Insert(0, i_data[path[0].ParentID]);
             }
             return path.ToArray();
@@ -98,8 +98,6 @@ namespace CalneLix.Internals
         {
             XmlDocument doc = new XmlDocument();
             doc.Load(ConfigurationManager.AppSettings["CMS_SiteFilePath"] + @"Content/content.xml");
-            File.Move(ConfigurationManager.AppSettings["CMS_SiteFilePath"] + @"Content/content.xml",
-                ConfigurationManager.AppSettings["CMS_SiteFilePath"] + @"Content/content_" + DateTime.Now.ToFileTime() + ".xml");
             XmlNode pages = doc.SelectSingleNode("content/pages");
             if (pages != null)
             {
@@ -109,7 +107,9 @@ namespace CalneLix.Internals
                     pages.AppendChild(CreateXmlNodeFormPage(page, doc));
                 }
             }
-            doc.Save(ConfigurationManager.AppSettings["CMS_SiteFilePath"] + @"Content/content.xml");
+            doc.Save(ConfigurationManager.AppSettings["CMS_SiteFilePath"] + @"Content/content.xml.new");
+            File.Replace(ConfigurationManager.AppSettings["CMS_SiteFilePath"] + @"Content/content.xml.new", ConfigurationManager.AppSettings["CMS_SiteFilePath"] + @"Content/content.xml",
+                ConfigurationManager.AppSettings["CMS_SiteFilePath"] + @"Content/content_" + DateTime.Now.ToFileTime() + ".xml");
         }
 
         /// <summary>
