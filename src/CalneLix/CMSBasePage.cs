@@ -48,7 +48,7 @@ namespace CalneLix
                         
                     Response.Redirect(newUrl, true);
                 }
-                else if (PageManager.Instance.GetPagePath(int.Parse(id)).Length == 0)
+                else if (!PageManager.Instance.ContainsKey(int.Parse(id)))
                 {
                     Response.StatusCode = 404;
                     Response.End();

@@ -97,7 +97,7 @@ namespace CalneLix.Internals
             {
                 if (i_parentId != value)
                 {
-                    if (i_parentId == 0 || PageManager.Instance.GetPagePath(i_parentId).Length == 0)
+                    if (i_parentId == 0 || !PageManager.Instance.ContainsKey(i_parentId))
                         PageManager.Instance.RemovePageFromRootPageList(this);
                     else
                         PageManager.Instance[i_parentId].RemoveChild(this);
@@ -144,14 +144,14 @@ namespace CalneLix.Internals
                 {
                     if (i_menuList == 0 && value == 1)
                     {
-                        if (i_parentId == 0 || PageManager.Instance.GetPagePath(i_parentId).Length == 0)
+                        if (i_parentId == 0 || !PageManager.Instance.ContainsKey(i_parentId))
                             PageManager.Instance.AddPageToRootPageList(this);
                         else
                             PageManager.Instance[i_parentId].AddChild(this);
                     }
                     else if (i_menuList == 1 && value == 0)
                     {
-                        if (i_parentId == 0 || PageManager.Instance.GetPagePath(i_parentId).Length == 0)
+                        if (i_parentId == 0 || !PageManager.Instance.ContainsKey(i_parentId))
                             PageManager.Instance.RemovePageFromRootPageList(this);
                         else
                             PageManager.Instance[i_parentId].RemoveChild(this);
@@ -197,7 +197,7 @@ namespace CalneLix.Internals
         private string GenerateFriendlyFilePathElement(PageDefinition page)
         {
             string page_path = string.Empty;
-            if (page.ParentID != 0 && PageManager.Instance.GetPagePath(page.ParentID).Length > 0)
+            if (page.ParentID != 0 && PageManager.Instance.ContainsKey(page.ParentID))
             {
                 PageDefinition parent = PageManager.Instance[page.ParentID];
                 page_path = GenerateFriendlyFilePathElement(parent) + GenerateFriendlyName(parent.Title) + "/";

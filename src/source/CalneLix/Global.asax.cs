@@ -36,7 +36,7 @@ namespace CalneLix
                 else if (!Request.Path.EndsWith("/CMS_RSS.aspx", StringComparison.OrdinalIgnoreCase))
                 {
                     Int32 id;
-                    if (Int32.TryParse(Request.QueryString["id"], out id) && PageManager.Instance.GetPagePath(id).Length > 0)
+                    if (Int32.TryParse(Request.QueryString["id"], out id) && PageManager.Instance.ContainsKey(id))
                         Response.Redirect(PageManager.Instance[id].FriendlyFileName);
                 }
             }

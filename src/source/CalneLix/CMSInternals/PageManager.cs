@@ -146,6 +146,14 @@ namespace CalneLix.Internals
             get { return i_data.Count; }
         }
         /// <summary>
+        /// Whether a page has the given key
+        /// </summary>
+        /// <param name="key">Element key</param>
+        public bool ContainsKey(Int32 key)
+        {
+            return i_data.ContainsKey(key);
+        }
+        /// <summary>
         /// Return the specified element
         /// </summary>
         /// <param name="key">Element key</param>
