@@ -18,22 +18,22 @@ namespace CalneLix.ASP_Extended
 			base.OnPagePreLoad(sender, e);
 			if (!this.Page.IsPostBack)
 			{
-				Dictionary<int, MenuItem> MItems = new Dictionary<int, MenuItem>();
+				Dictionary<int, MenuItem> menuItems = new Dictionary<int, MenuItem>();
 
 				foreach (PageDefinition page in PageManager.Instance)
 				{
-					MenuItem curMItem = new MenuItem(HttpUtility.HtmlEncode(page.Title), page.ID.ToString());
+					MenuItem menuItem = new MenuItem(HttpUtility.HtmlEncode(page.Title), page.ID.ToString());
 					if (CMSGlobalSettings.FriendlyURL == true)
-						curMItem.NavigateUrl = page.FriendlyFileName;
+						menuItem.NavigateUrl = page.FriendlyFileName;
 					else
-						curMItem.NavigateUrl = page.Template + ".aspx?id=" + page.ID;
+						menuItem.NavigateUrl = page.Template + ".aspx?id=" + page.ID;
 
-					MItems.Add(page.ID, curMItem);
+					menuItems.Add(page.ID, menuItem);
 
-					if (MItems.ContainsKey(page.ParentID))
-						MItems[page.ParentID].ChildItems.Add(curMItem);
+					if (menuItems.ContainsKey(page.ParentID))
+						menuItems[page.ParentID].ChildItems.Add(menuItem);
 					else
-						this.Items.Add(curMItem);
+						this.Items.Add(menuItem);
 				}
 			}
 		}

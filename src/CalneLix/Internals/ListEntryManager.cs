@@ -150,8 +150,8 @@ namespace CalneLix.Internals
 
         private void CreateListEntries(XmlNode node)
         {
-            XmlNodeList pages = node.SelectNodes("items/item");
-            foreach (XmlNode entry in pages)
+            XmlNodeList items = node.SelectNodes("items/item");
+            foreach (XmlNode entry in items)
             {
                 ListEntry element = new ListEntry(entry);
                 Add(element.ID, element);

@@ -123,8 +123,8 @@ namespace CalneLix.Internals
             XmlNodeList nodes = doc.SelectNodes("content/lists/list");
             foreach (XmlNode node in nodes)
             {
-                ListEntryManager pd = new ListEntryManager(node);
-                Add(pd.ID, pd);
+                ListEntryManager list = new ListEntryManager(node);
+                Add(list.ID, list);
             }
         }
     }

@@ -104,7 +104,7 @@ namespace CalneLix.Internals
                 pages.RemoveAll();
                 foreach (PageDefinition page in i_data.Values)
                 {
-                    pages.AppendChild(CreateXmlNodeFormPage(page, doc));
+                    pages.AppendChild(CreateXmlNodeFromPage(page, doc));
                 }
             }
             doc.Save(ConfigurationManager.AppSettings["CMS_SiteFilePath"] + @"Content/content.xml.new");
@@ -196,7 +196,7 @@ namespace CalneLix.Internals
                         i_rootPages.Add(element);
         }
 
-        private XmlElement CreateXmlNodeFormPage(PageDefinition page, XmlDocument doc)
+        private XmlElement CreateXmlNodeFromPage(PageDefinition page, XmlDocument doc)
         {
             XmlElement node = doc.CreateElement("page");
             XmlAttribute attribute = doc.CreateAttribute("id");

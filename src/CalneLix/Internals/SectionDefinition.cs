@@ -25,9 +25,9 @@ namespace CalneLix.Internals
             i_id = int.Parse(node.Attributes["id"].InnerText);
             i_title = node.Attributes["title"].InnerText;
 
-            System.Xml.XmlNode tnode = node.ChildNodes[0];
-            if (tnode is System.Xml.XmlCDataSection)
-                i_contents = tnode.Value;
+            System.Xml.XmlNode contentNode = node.ChildNodes[0];
+            if (contentNode is System.Xml.XmlCDataSection)
+                i_contents = contentNode.Value;
             else
                 i_contents = node.InnerText;
         }

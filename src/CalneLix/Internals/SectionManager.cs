@@ -66,7 +66,7 @@ namespace CalneLix.Internals
 				sectionsNode.RemoveAll();
 
 				foreach (SectionDefinition curSec in i_data.Values)
-					sectionsNode.AppendChild(CreateXmlNodeFormSection(curSec, xmlDoc));
+					sectionsNode.AppendChild(CreateXmlNodeFromSection(curSec, xmlDoc));
 			}
 
 			xmlDoc.Save(fileName + ".new");
@@ -109,14 +109,14 @@ namespace CalneLix.Internals
 
 			XmlNodeList nodes = xmlDoc.SelectNodes("content/sections/section");
 
-			foreach (XmlNode sec_Node in nodes)
+			foreach (XmlNode sectionNode in nodes)
 			{
-				SectionDefinition defi = new SectionDefinition(sec_Node);
-				Add(defi.ID, defi);
+				SectionDefinition section = new SectionDefinition(sectionNode);
+				Add(section.ID, section);
 			}
 		}
 
-		private XmlElement CreateXmlNodeFormSection(SectionDefinition section, XmlDocument doc)
+		private XmlElement CreateXmlNodeFromSection(SectionDefinition section, XmlDocument doc)
 		{
 			XmlElement newNode = doc.CreateElement("section");
 

@@ -153,8 +153,8 @@ namespace CalneLix.Security
 
 		public override bool ValidateUser(string username, string password)
 		{
-			string tru_pass = ConfigurationManager.AppSettings["CMS_Password"];
-			if (username == "admin" && password == tru_pass)
+			string adminPassword = ConfigurationManager.AppSettings["CMS_Password"];
+			if (username == "admin" && password == adminPassword)
 				return true;
 			else
 				return false;
