@@ -95,7 +95,7 @@ namespace CalneLix
             if (i_id != -1)
             {
                 pageDefinition = PageManager.Instance[i_id];
-                if (CalneLix.Internals.CMSGlobalSettings.SummaryAsDescription)
+                if (CMSGlobalSettings.SummaryAsDescription)
                 {
                     HtmlMeta meta = new HtmlMeta();
                     meta.Name = "description";

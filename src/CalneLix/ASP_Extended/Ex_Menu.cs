@@ -23,7 +23,7 @@ namespace CalneLix.ASP_Extended
 				foreach (PageDefinition page in PageManager.Instance)
 				{
 					MenuItem menuItem = new MenuItem(HttpUtility.HtmlEncode(page.Title), page.ID.ToString());
-					if (CMSGlobalSettings.FriendlyURL == true)
+					if (CMSGlobalSettings.FriendlyURL)
 						menuItem.NavigateUrl = page.FriendlyFileName;
 					else
 						menuItem.NavigateUrl = page.Template + ".aspx?id=" + page.ID;

@@ -13,11 +13,7 @@ namespace CalneLix.Internals
 
         static GuestBookManager()
         {
-            i_instance = null;
-            if (i_instance == null)
-            {
-                i_instance = new GuestBookManager();
-            }
+            i_instance = new GuestBookManager();
         }
 
         /// <summary>

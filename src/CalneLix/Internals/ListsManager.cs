@@ -13,11 +13,7 @@ namespace CalneLix.Internals
 
         static ListsManager()
         {
-            i_instance = null;
-            if (i_instance == null)
-            {
-                i_instance = new ListsManager();
-            }
+            i_instance = new ListsManager();
         }
 
         /// <summary>

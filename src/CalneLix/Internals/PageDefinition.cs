@@ -71,8 +71,7 @@ namespace CalneLix.Internals
             {
                 if( i_friendlyFileName == string.Empty )
                 {
-                    string friendlyPath = GenerateFriendlyFilePath();
-                    i_friendlyFileName = friendlyPath + ".aspx";
+                    i_friendlyFileName = GenerateFriendlyFilePath() + ".aspx";
                 }
                 return i_friendlyFileName;
             }

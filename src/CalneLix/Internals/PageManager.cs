@@ -15,11 +15,7 @@ namespace CalneLix.Internals
 
         static PageManager()
         {
-            i_instance = null;
-            if (i_instance == null)
-            {
-                i_instance = new PageManager();
-            }
+            i_instance = new PageManager();
         }
 
         public static PageManager Instance

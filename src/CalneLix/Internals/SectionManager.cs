@@ -15,11 +15,7 @@ namespace CalneLix.Internals
 
 		static SectionManager()
 		{
-			i_instance = null;
-			if (i_instance == null)
-			{
-				i_instance = new SectionManager();
-			}
+			i_instance = new SectionManager();
 		}
 
 		//Singleton instance accessor
